@@ -8,7 +8,8 @@ namespace HorstCS
         static void Main(string[] args)
         {
             // testing code, only for test purposes
-            Client client = new Client("192.168.4.100:8080/xml-rpc", "horstFX", "<password>");
+            string url = args.Length > 0 ? args[0] : "192.168.4.100:8080/xml-rpc";
+            Client client = new Client(url, "horstFX", "<password>");
             client.Version();
             client.Status();
             client.GetInput("INPUT_1");
