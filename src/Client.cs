@@ -29,25 +29,25 @@ namespace HorstCS
 
         public XmlRpcStruct GetCurrentRobotPosition()
         {
-            XmlRpcStruct nextPosition = _client.GetCurrentRobotPosition();
+            XmlRpcStruct currentPosition = _client.GetCurrentRobotPosition();
             
             //print result
-            Console.WriteLine($"q0: {nextPosition["q0"]} q1: {nextPosition["q1"]} q2: {nextPosition["q2"]} q3: {nextPosition["q3"]}" +
-                              $"\nrx: {nextPosition["rx"]} ry: {nextPosition["ry"]} rz: {nextPosition["rz"]}" +
-                              $"\nx: {nextPosition["x"]} y: {nextPosition["y"]} z: {nextPosition["z"]}");
+            Console.WriteLine($"q0: {currentPosition["q0"]} q1: {currentPosition["q1"]} q2: {currentPosition["q2"]} q3: {currentPosition["q3"]}" +
+                              $"\nrx: {currentPosition["rx"]} ry: {currentPosition["ry"]} rz: {currentPosition["rz"]}" +
+                              $"\nx: {currentPosition["x"]} y: {currentPosition["y"]} z: {currentPosition["z"]}");
 
-            return nextPosition;
+            return currentPosition;
         }
         
         public XmlRpcStruct GetCurrentRobotJoints()
         {
-            XmlRpcStruct nextJoints = _client.GetCurrentRobotJoints();
+            XmlRpcStruct currentJoints = _client.GetCurrentRobotJoints();
             
             //print result
-            Console.WriteLine($"j1: {nextJoints["j1"]} j2: {nextJoints["j2"]} j3: {nextJoints["j3"]} " +
-                              $"j4: {nextJoints["j4"]} j5: {nextJoints["j5"]} j6: {nextJoints["j6"]}");
+            Console.WriteLine($"j1: {currentJoints["j1"]} j2: {currentJoints["j2"]} j3: {currentJoints["j3"]} " +
+                              $"j4: {currentJoints["j4"]} j5: {currentJoints["j5"]} j6: {currentJoints["j6"]}");
 
-            return nextJoints;
+            return currentJoints;
         }
 
         public bool MoveJoint(double x, double y, double z, double q0, double q1, double q2, double q3, double speed)
@@ -117,13 +117,13 @@ namespace HorstCS
         
         public XmlRpcStruct GetNextPose()
         {
-            XmlRpcStruct stuct = _client.GetNextPose();
+            XmlRpcStruct nextPose = _client.GetNextPose();
             
             //print result
-            Console.WriteLine($"x: {stuct["x"]} y: {stuct["y"]} z: {stuct["z"]} q0: {stuct["q0"]} " +
-                              $"q1: {stuct["q1"]} q2: {stuct["q2"]} q3: {stuct["q3"]}");
+            Console.WriteLine($"x: {nextPose["x"]} y: {nextPose["y"]} z: {nextPose["z"]} q0: {nextPose["q0"]} " +
+                              $"q1: {nextPose["q1"]} q2: {nextPose["q2"]} q3: {nextPose["q3"]}");
 
-            return stuct;
+            return nextPose;
         }
         
         public bool NextJoints(double joint1, double joint2, double joint3, double joint4, double joint5, double joint6)
@@ -137,13 +137,13 @@ namespace HorstCS
         
         public XmlRpcStruct GetNextJoints()
         {
-            XmlRpcStruct stuct = _client.GetNextJoints();
+            XmlRpcStruct nextJoints = _client.GetNextJoints();
             
             //print result
-            Console.WriteLine($"j1: {stuct["j1"]} j2: {stuct["j2"]} j3: {stuct["j3"]} " +
-                              $"j4: {stuct["j4"]} j5: {stuct["j5"]} j6: {stuct["j6"]}");
+            Console.WriteLine($"j1: {nextJoints["j1"]} j2: {nextJoints["j2"]} j3: {nextJoints["j3"]} " +
+                              $"j4: {nextJoints["j4"]} j5: {nextJoints["j5"]} j6: {nextJoints["j6"]}");
             
-            return stuct;
+            return nextJoints;
         }
         
         public bool SetFloatRegister(int registerIndex, double value)
