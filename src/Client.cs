@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Net;
 using CookComputing.XmlRpc;
 
 
@@ -331,7 +330,7 @@ namespace HorstCS
             string version = _client.Version();
 
             //print result
-            Console.WriteLine($"Version: " + version);
+            Console.WriteLine("Version: " + version);
 
             return version;
         }

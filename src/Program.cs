@@ -1,6 +1,3 @@
-using System;
-using CookComputing.XmlRpc;
-
 namespace HorstCS
 {
     class Program
